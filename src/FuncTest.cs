@@ -423,6 +423,13 @@ namespace OposSample_CSharp
             // Required for Windows Form Designer support
             //
             InitializeComponent();
+            printerName = System.Configuration.ConfigurationManager.AppSettings["PrinterName"];
+            is58printer = printerName.Contains("58");
+            posprinter1 = new OposPOSPrinter_CCO.OPOSPOSPrinter();
+            cashdrawer1 = new OposCashDrawer_CCO.OPOSCashDrawer();
+            posprinter1.OutputCompleteEvent += posprinter1_OutputCompleteEvent;
+            posprinter1.StatusUpdateEvent += printer_StatusUpdateEvent;
+            cashdrawer1.StatusUpdateEvent += cashdrawer_StatusUpdateEvent;
         }
 
         /// <summary>
@@ -1118,9 +1125,10 @@ namespace OposSample_CSharp
                 posprinter1.PrintNormal(PTR_S_RECEIPT, strSummary + ESC + "|rA" + strValue + "\n");
                 strSummary = "tax   5.0%";
                 string paddingStr = "";
-                // strValue still holds the pre-tax total ("$150.00", 7 chars) here, so the padding
-                // is ColSize - 17 spaces, e.g. 25 for a 42-column printer. If ColSize is below 17,
-                // PadLeft gets a negative width and throws ArgumentOutOfRangeException.
+                strValue = (totalCost * 0.05).ToString("$#.00");
+                // strValue holds the tax ("$7.50", 5 chars) here, so the padding is ColSize - 15
+                // spaces, e.g. 27 for a 42-column printer. If ColSize is below 15, PadLeft gets a
+                // negative width and throws ArgumentOutOfRangeException.
                 paddingStr = paddingStr.PadLeft((ColSize - (strSummary.Length + strValue.Length)), ' ');
                 posprinter1.PrintNormal(PTR_S_RECEIPT, ESC + "|uC" + strSummary + paddingStr + ESC + "|rA" + strValue + "\n");
 
