@@ -839,12 +839,15 @@ namespace OposSample_CSharp
                 posprinter1.ClaimDevice(1000); //Request the exclusive right 
                 if (posprinter1.ResultCode != OPOS_SUCCESS)
                 {
+                    posprinter1.Close();
                     System.Windows.Forms.MessageBox.Show("Fails to get the exclusive right for the device.");
                     return resultCode;
                 }
                 posprinter1.DeviceEnabled = true;
                 if (posprinter1.ResultCode != OPOS_SUCCESS)
                 {
+                    posprinter1.ReleaseDevice();
+                    posprinter1.Close();
                     System.Windows.Forms.MessageBox.Show("Fails to get the exclusive right for the device.");
                     return resultCode;
                 }
@@ -925,12 +928,15 @@ namespace OposSample_CSharp
                 cashdrawer1.ClaimDevice(1000); //Request the exclusive right 
                 if (cashdrawer1.ResultCode != OPOS_SUCCESS)
                 {
+                    cashdrawer1.Close();
                     System.Windows.Forms.MessageBox.Show("Cashdrawer failed to get the exclusive right for the device.");
                     return;
                 }
                 cashdrawer1.DeviceEnabled = true;
                 if (cashdrawer1.ResultCode != OPOS_SUCCESS)
                 {
+                    cashdrawer1.ReleaseDevice();
+                    cashdrawer1.Close();
                     System.Windows.Forms.MessageBox.Show("Cashdrawer failed to get the exclusive right for the device.");
                     return;
                 }
@@ -1369,6 +1375,7 @@ namespace OposSample_CSharp
                     catch
                     {
                         MessageBox.Show("Open CashDrawer Fail!");
+                        return;
                     }
                     Count++;
 

@@ -3,6 +3,7 @@
 // OposDevices.txt, and each device's sensors are its status file <name>.status.txt, both beside
 // the program.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -27,7 +28,10 @@ namespace OposStandIn
         private readonly object statusLock = new object();
         private Timer statusWatch;
         private int lastStatus;
-        private bool claimed;
+        // The claim holds <name>.claim beside the program unshared, so a claim is exclusive among
+        // the program's controls.
+        private FileStream claim;
+        private bool claimed { get { return claim != null; } }
         private bool enabled;
 
         /// <summary>The open device's name, null while closed.</summary>
@@ -95,7 +99,19 @@ namespace OposStandIn
         public int ClaimDevice(int timeout)
         {
             if (DeviceName == null) return ResultCode = OPOS_E_CLOSED;
-            claimed = true;
+            Stopwatch waited = Stopwatch.StartNew();
+            while (claim == null)
+            {
+                try
+                {
+                    claim = new FileStream(ProgramFile(DeviceName + ".claim"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                }
+                catch (IOException)
+                {
+                    if (waited.ElapsedMilliseconds >= timeout) return ResultCode = OPOS_E_TIMEOUT;
+                    Thread.Sleep(50);
+                }
+            }
             return ResultCode = OPOS_SUCCESS;
         }
 
@@ -131,7 +147,8 @@ namespace OposStandIn
         {
             if (!claimed) return ResultCode = DeviceName == null ? OPOS_E_CLOSED : OPOS_E_NOTCLAIMED;
             DeviceEnabled = false;
-            claimed = false;
+            claim.Dispose();
+            claim = null;
             return ResultCode = OPOS_SUCCESS;
         }
 

@@ -219,6 +219,26 @@ namespace OposSample.Tests
         }
 
         [Fact]
+        public void DeviceClaimedElsewhereFailsThenOpensOnceReleased()
+        {
+            var printer = new OposPOSPrinter_CCO.OPOSPOSPrinter();
+            var drawer = new OposCashDrawer_CCO.OPOSCashDrawer();
+            printer.Open("POS80");
+            printer.ClaimDevice(0);
+            drawer.Open("POS80_01");
+            drawer.ClaimDevice(0);
+            Assert.Equal(new[] { "Fails to get the exclusive right for the device.", "Cann't print anything due to printer fail!" },
+                Press("btnCheckHealth", 2));
+            Assert.Equal(new[] { "Cashdrawer failed to get the exclusive right for the device.", "Cann't control CashDrawer due to CashDrawer fail!" },
+                Press("btnCashDrawerCheckHealth", 2));
+
+            printer.Close();
+            drawer.Close();
+            Assert.Equal(new[] { "Interactive CheckHealth of POS80: ready" }, Press("btnCheckHealth"));
+            Assert.Equal(new[] { "Interactive CheckHealth of POS80_01: ready, drawer closed" }, Press("btnCashDrawerCheckHealth"));
+        }
+
+        [Fact]
         public void StatusChangesShowTheirMessages()
         {
             Press("btnCheckHealth");
