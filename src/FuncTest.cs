@@ -1023,7 +1023,7 @@ namespace OposSample_CSharp
                 posprinter1.PrintNormal(PTR_S_RECEIPT, "Unicode:\n");
                 // Each sample line is preceded by the code page matching its script: 936, 932,
                 // 949, 862. The last assignment, 862, stays in effect after this branch returns.
-                posprinter1.CharacterSet = 936;
+                posprinter1.CharacterSet = PTR_CS_CH;
                 posprinter1.PrintNormal(PTR_S_RECEIPT, "Simplified Chinese：简体中文。\n");
                 posprinter1.CharacterSet = 932;
                 posprinter1.PrintNormal(PTR_S_RECEIPT, "Katakana:カタカナ。\n");
@@ -1050,12 +1050,11 @@ namespace OposSample_CSharp
 
                 string str = "123456789012";
                 posprinter1.PrintNormal(PTR_S_RECEIPT, "Code128 Auto:" + str + '\n');
-                // The alignment arguments -1 here and -2 below are PTR_BC_LEFT and PTR_BC_CENTER.
-                posprinter1.PrintBarCode(PTR_S_RECEIPT, str, PTR_BCS_Code128, height, width, -1, PTR_BC_TEXT_BELOW);
+                posprinter1.PrintBarCode(PTR_S_RECEIPT, str, PTR_BCS_Code128, height, width, PTR_BC_LEFT, PTR_BC_TEXT_BELOW);
       
                 str = "1234567890abcdefghijklmnopqrstuvwxyzabcd";
                 posprinter1.PrintNormal(PTR_S_RECEIPT, "QRCode:" + str + '\n');
-                posprinter1.PrintBarCode(PTR_S_RECEIPT, str, PTR_BCS_QRCODE, 200, 200, -2, PTR_BC_TEXT_BELOW);
+                posprinter1.PrintBarCode(PTR_S_RECEIPT, str, PTR_BCS_QRCODE, 200, 200, PTR_BC_CENTER, PTR_BC_TEXT_BELOW);
                 
                 lblInfo.Text = "Print Barcode sample.";
                 MessageBox.Show("Print Barcode sample.");
