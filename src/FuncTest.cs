@@ -1264,14 +1264,13 @@ namespace OposSample_CSharp
 
                 bool hasBitMap = posprinter1.CapRecBitmap;
                 bool hasBarcode =  posprinter1.CapRecBarCode;
-                long option_text_n = PTR_RP_BITMAP + PTR_RP_BARCODE;
                 string date = DateTime.Now.ToString("yyyy-MM-dd");
                 string BarCode = "1234567890";
 
                 // Everything printed until RotatePrint(PTR_RP_NORMAL) below is rotated left 90
                 // degrees. The BITMAP and BARCODE bits make bitmaps and barcodes rotate too: 258 +
                 // 8192 + 4096 = 12546.
-                posprinter1.RotatePrint(PTR_S_RECEIPT, PTR_RP_LEFT90 + (int)option_text_n);
+                posprinter1.RotatePrint(PTR_S_RECEIPT, PTR_RP_LEFT90 + PTR_RP_BITMAP + PTR_RP_BARCODE);
 
                 //"电费收据",四倍宽高差不多能到瘦高字体了
                 if (is58printer)
