@@ -1084,8 +1084,7 @@ namespace OposSample_CSharp
                 // $42.50. With "$#.00", a zero amount prints as "$.00".
                 float[] cost = new float[5];
 
-                DateTime date1 = DateTime.Now;
-                string date = date1.ToString("yyyy-MM-dd");
+                string date = DateTime.Now.ToString("yyyy-MM-dd");
                 string BarCode = "12345678901234567890";
 
                 items[0] = "apples"; cost[0] = 10f;
@@ -1167,7 +1166,7 @@ namespace OposSample_CSharp
               
                 //prepare the data
                 double totalCost = 0;
-                string strSummary, strValue,tmpStr;
+                string strSummary, price;
                 string[] items = new string[5];
                 float[] cost = new float[5];
 
@@ -1199,14 +1198,12 @@ namespace OposSample_CSharp
 
                 //居中显示
 
-                int j;
                 strSummary = "OPOS Store";//居中处理比较费事，先普通文本打印，看似居中，更好玩哈
-                // Worked example: "OPOS Store" is 10 chars; with 42 columns, j = (42 - 20) / 4 =
+                // Worked example: "OPOS Store" is 10 chars; with 42 columns, i = (42 - 20) / 4 =
                 // 5, so 5 spaces go on each side and the 20-char title at 4C (double width) fills
-                // 40 columns. The loop below counts down to exactly zero, so it relies on j being
+                // 40 columns. The loop below counts down to exactly zero, so it relies on i being
                 // zero or more, i.e. RecLineChars of at least 20.
-                j = (posprinter1.RecLineChars - strSummary.Length * 2) / 4; //近似取能放下两个时候的高度，方便后期放下条形码
-                int i = j;
+                int i = (posprinter1.RecLineChars - strSummary.Length * 2) / 4; //近似取能放下两个时候的高度，方便后期放下条形码
 
                 for (; i != 0; i--)  //居中对齐，加个空格
                 {
@@ -1232,13 +1229,13 @@ namespace OposSample_CSharp
                 {
                     totalCost += cost[i];
 
-                    tmpStr = cost[i].ToString("$#.00").Trim();
+                    price = cost[i].ToString("$#.00").Trim();
                     // Page mode positions are advanced by hand, one lineheight per item. Name and
                     // price are two PrintNormal calls on the same line; ESC|rA right-aligns the
                     // price.
                     posprinter1.PageModeVerticalPosition += lineheight;
                     posprinter1.PrintNormal(PTR_S_RECEIPT, items[i]);
-                    posprinter1.PrintNormal(PTR_S_RECEIPT, ESC + "|rA" + tmpStr + "\n");
+                    posprinter1.PrintNormal(PTR_S_RECEIPT, ESC + "|rA" + price + "\n");
                 }
 
                 if (hasBarcode)
@@ -1262,7 +1259,6 @@ namespace OposSample_CSharp
             {
                 lblInfo.Text = "RotatePrint in progressing...";
 
-                bool hasBitMap = posprinter1.CapRecBitmap;
                 bool hasBarcode =  posprinter1.CapRecBarCode;
                 string date = DateTime.Now.ToString("yyyy-MM-dd");
                 string BarCode = "1234567890";
