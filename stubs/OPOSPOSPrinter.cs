@@ -181,7 +181,7 @@ namespace OposPOSPrinter_CCO
             string logo;
             data = data.Replace(ESC + "|tL", logos.TryGetValue(PTR_L_TOP, out logo) ? logo : "")
                 .Replace(ESC + "|bL", logos.TryGetValue(PTR_L_BOTTOM, out logo) ? logo : "");
-            return Regex.Replace(data, "\x1b\\|(\\d+)B", escape =>
+            return Regex.Replace(data, ESC + "\\|(\\d+)B", escape =>
             {
                 string bitmap;
                 return bitmaps.TryGetValue(int.Parse(escape.Groups[1].Value), out bitmap) ? bitmap : escape.Value;
